@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 
+[assembly: MelonInfo(typeof(SpawnPumpkinMod.SpawnPumpkin), "SpawnPumpkin", "1.0.0", "SpawnPumpkin developers")]
+
 namespace SpawnPumpkinMod
 {
     public class SpawnPumpkin : MelonMod
