@@ -14,9 +14,9 @@ namespace UnityEngine
 {
     public class AssetBundle : Object
     {
-        private readonly List<string[]> assets;
+        private readonly List<(string path, List<(string name, Bounds bounds)> meshes)> assets;
 
-        private AssetBundle(List<string[]> assets)
+        private AssetBundle(List<(string path, List<(string name, Bounds bounds)> meshes)> assets)
         {
             this.assets = assets;
         }
@@ -32,39 +32,53 @@ namespace UnityEngine
                 return null;
             }
 
-            var assets = new List<string[]>();
+            var assets = new List<(string path, List<(string name, Bounds bounds)> meshes)>();
             foreach (var line in lines.Skip(1).Where(line => line.Length > 0))
             {
-                var fields = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 // Field 0 is the path; in each mesh, the first field is its name and six numbers follow.
-                if ((fields.Length - 1) % 7 != 0 || fields.Where((field, i) => i > 0 && i % 7 != 1).Any(field => !float.TryParse(field, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
+                var fields = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if ((fields.Length - 1) % 7 != 0)
                 {
                     return null;
                 }
 
-                assets.Add(fields);
+                var meshes = new List<(string name, Bounds bounds)>();
+                for (int i = 1; i < fields.Length; i += 7)
+                {
+                    var number = new float[6];
+                    for (int j = 0; j < 6; j++)
+                    {
+                        if (!float.TryParse(fields[i + 1 + j], NumberStyles.Float, CultureInfo.InvariantCulture, out number[j]))
+                        {
+                            return null;
+                        }
+                    }
+
+                    meshes.Add((fields[i], new Bounds(new Vector3(number[0], number[1], number[2]), new Vector3(number[3], number[4], number[5]))));
+                }
+
+                assets.Add((fields[0], meshes));
             }
 
             return new AssetBundle(assets);
         }
 
-        public string[] GetAllAssetNames() => assets.Select(fields => fields[0].ToLowerInvariant()).ToArray();
+        public string[] GetAllAssetNames() => assets.Select(asset => asset.path.ToLowerInvariant()).ToArray();
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            var fields = assets.FirstOrDefault(asset => string.Equals(asset[0], name, StringComparison.OrdinalIgnoreCase));
-            if (typeof(T) != typeof(GameObject) || fields == null || !(fields[0].EndsWith(".fbx", StringComparison.OrdinalIgnoreCase) || fields[0].EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)))
+            var asset = assets.FirstOrDefault(entry => string.Equals(entry.path, name, StringComparison.OrdinalIgnoreCase));
+            if (typeof(T) != typeof(GameObject) || asset.path == null || !(asset.path.EndsWith(".fbx", StringComparison.OrdinalIgnoreCase) || asset.path.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)))
             {
                 return null;
             }
 
-            var root = new GameObject(Path.GetFileNameWithoutExtension(fields[0]));
-            for (int i = 1; i < fields.Length; i += 7)
+            var root = new GameObject(Path.GetFileNameWithoutExtension(asset.path));
+            foreach (var (meshName, bounds) in asset.meshes)
             {
-                var number = fields.Skip(i + 1).Take(6).Select(field => float.Parse(field, CultureInfo.InvariantCulture)).ToArray();
-                var mesh = new GameObject(fields[i]);
+                var mesh = new GameObject(meshName);
                 mesh.transform.SetParent(root.transform, false);
-                mesh.AddComponent<MeshRenderer>().localBounds = new Bounds(new Vector3(number[0], number[1], number[2]), new Vector3(number[3], number[4], number[5]));
+                mesh.AddComponent<MeshRenderer>().localBounds = bounds;
             }
 
             return (T)(Object)root;
