@@ -26,7 +26,7 @@ namespace SpawnPumpkinMod
         private Material litTemplate;
         private bool pipelineLogged;
 
-        override public void OnInitializeMelon()
+        public override void OnInitializeMelon()
         {
             MelonLogger.Msg("[SpawnPumpkin] Starting version 1.0.0.");
             MelonLogger.Msg("[SpawnPumpkin] Unity version: " + Application.unityVersion);
@@ -34,7 +34,7 @@ namespace SpawnPumpkinMod
             EnsurePumpkinLoaded();
         }
 
-        override public void OnUpdate()
+        public override void OnUpdate()
         {
             // Check if the N key is pressed
             if (UnityEngine.InputSystem.Keyboard.current != null && UnityEngine.InputSystem.Keyboard.current.nKey.wasPressedThisFrame)
