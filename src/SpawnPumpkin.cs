@@ -30,7 +30,7 @@ namespace SpawnPumpkinMod
         {
             MelonLogger.Msg("[SpawnPumpkin] Starting version 1.0.0.");
             MelonLogger.Msg("[SpawnPumpkin] Unity version: " + Application.unityVersion);
-            MelonLogger.Msg("[SpawnPumpkin] MelonLoader version: " + typeof(MelonMod).Assembly.GetName().Version?.ToString());
+            MelonLogger.Msg("[SpawnPumpkin] MelonLoader version: " + typeof(MelonMod).Assembly.GetName().Version);
             EnsurePumpkinLoaded();
         }
 
@@ -49,7 +49,7 @@ namespace SpawnPumpkinMod
             {
                 var assembly = Assembly.GetExecutingAssembly();
                 string[] resourceNames = assembly.GetManifestResourceNames();
-                MelonLogger.Msg("[SpawnPumpkin] Embedded resources: " + resourceNames.Length.ToString());
+                MelonLogger.Msg("[SpawnPumpkin] Embedded resources: " + resourceNames.Length);
 
                 foreach (var resourceName in resourceNames)
                 {
@@ -76,7 +76,7 @@ namespace SpawnPumpkinMod
                             data = memory.ToArray();
                         }
 
-                        MelonLogger.Msg("[SpawnPumpkin] Loading embedded bundle (" + data.Length.ToString() + " bytes).");
+                        MelonLogger.Msg("[SpawnPumpkin] Loading embedded bundle (" + data.Length + " bytes).");
                         // A null result here is only logged. The loop goes on to any other
                         // matching resource.
                         var bundle = AssetBundle.LoadFromMemory(data);
@@ -213,9 +213,9 @@ namespace SpawnPumpkinMod
                 try
                 {
                     var info = new FileInfo(file);
-                    MelonLogger.Msg("[SpawnPumpkin] Trying file: " + file + " (" + info.Length.ToString() + " bytes)");
+                    MelonLogger.Msg("[SpawnPumpkin] Trying file: " + file + " (" + info.Length + " bytes)");
                     // Empty files are skipped before they ever reach Unity's loader.
-                    if (info.Length == 0L)
+                    if (info.Length == 0)
                     {
                         MelonLogger.Warning("[SpawnPumpkin] File is empty. Skipping.");
                         continue;
@@ -322,7 +322,7 @@ namespace SpawnPumpkinMod
                 // changes.
                 pumpkinPrefab.hideFlags = HideFlags.DontUnloadUnusedAsset;
                 // Spawns clone this template rather than the bundle asset.
-                pumpkinTemplate = UnityEngine.Object.Instantiate<GameObject>(pumpkinPrefab);
+                pumpkinTemplate = UnityEngine.Object.Instantiate(pumpkinPrefab);
                 pumpkinTemplate.name = "SpawnPumpkin Template";
                 pumpkinTemplate.hideFlags = HideFlags.DontUnloadUnusedAsset;
                 // The template stays inactive, so it never shows up or simulates itself. Each
@@ -416,7 +416,7 @@ namespace SpawnPumpkinMod
                 Material bestMaterial = null;
                 int bestScore = 0;
                 var materials = Resources.FindObjectsOfTypeAll<Material>();
-                MelonLogger.Msg("[SpawnPumpkin] Loaded materials scanned: " + materials.Length.ToString());
+                MelonLogger.Msg("[SpawnPumpkin] Loaded materials scanned: " + materials.Length);
 
                 foreach (var material in materials)
                 {
@@ -598,7 +598,7 @@ namespace SpawnPumpkinMod
         private void ApplyLitMaterials(GameObject model)
         {
             var renderers = model.GetComponentsInChildren<Renderer>(true);
-            MelonLogger.Msg("[SpawnPumpkin] Renderer count: " + renderers.Length.ToString());
+            MelonLogger.Msg("[SpawnPumpkin] Renderer count: " + renderers.Length);
 
             foreach (var renderer in renderers)
             {
@@ -681,7 +681,7 @@ namespace SpawnPumpkinMod
             var actors = Actor.LocalPlayers;
             if (actors != null)
             {
-                MelonLogger.Msg("[SpawnPumpkin] Local player count: " + actors.Count.ToString());
+                MelonLogger.Msg("[SpawnPumpkin] Local player count: " + actors.Count);
                 for (int i = 0; i < actors.Count; i++)
                 {
                     var actor = actors[i];
@@ -693,7 +693,7 @@ namespace SpawnPumpkinMod
             }
 
             var allActors = UnityEngine.Object.FindObjectsOfType<Actor>();
-            MelonLogger.Msg("[SpawnPumpkin] Active actors found: " + allActors.Length.ToString());
+            MelonLogger.Msg("[SpawnPumpkin] Active actors found: " + allActors.Length);
 
             Actor firstActive = null;
             foreach (var actor in allActors)
@@ -794,7 +794,7 @@ namespace SpawnPumpkinMod
                 // The clone is taken from the inactive template and parented under the root. Its
                 // local transform is then reset so the scaling math starts from scale 1 at the
                 // root's position.
-                var model = UnityEngine.Object.Instantiate<GameObject>(pumpkinTemplate, pumpkin.transform);
+                var model = UnityEngine.Object.Instantiate(pumpkinTemplate, pumpkin.transform);
                 if (model == null)
                 {
                     throw new Exception("Pumpkin model instantiation returned null.");
